@@ -56,6 +56,7 @@ namespace VuSb.WindowBridge
 					if (SendMessage(hwndvu, 0x0400, 1234, 0) == 4567) {   //answer 4567 from VU observer
                         {hwndvu = (int)SendMessage(hwndvu, 0x0400, 1235, 0);         //send message to VU
                         found = 1;}
+                        break;  // the first window that answers is kept, later ones are not probed
                     };
                 }
 
@@ -72,6 +73,7 @@ namespace VuSb.WindowBridge
                        		{
                         	hwndvu = (int)SendMessage(hwndvu, 0x0400, 1235, 0);         //send message to VU
                         	found = 1;
+                        	break;
                        		}  
                    		}
 				}
@@ -87,6 +89,7 @@ namespace VuSb.WindowBridge
  						   {
                             hwndvu = (int)SendMessage(hwndvu, 0x0400, 1235, 0);         //send message to VU
                             found = 1;
+                            break;
 						   }  
                     }
 			}
@@ -102,6 +105,7 @@ namespace VuSb.WindowBridge
 						    {
                             hwndvu = (int)SendMessage(hwndvu, 0x0400, 1235, 0);         //send message to VU
                             found = 1;
+                            break;
                         	}  
 					    }
 			}
@@ -117,6 +121,7 @@ namespace VuSb.WindowBridge
 						    {
                             hwndvu = (int)SendMessage(hwndvu, 0x0400, 1235, 0);         //send message to VU
                             found = 1;
+                            break;
                         	}  
 					    }
 			}
@@ -132,6 +137,7 @@ namespace VuSb.WindowBridge
 						    {
                             hwndvu = (int)SendMessage(hwndvu, 0x0400, 1235, 0);         //send message to VU
                             found = 1;
+                            break;
                          	} 
 					    }
 			}
@@ -152,6 +158,7 @@ namespace VuSb.WindowBridge
 				} while (GetTickCount() - i <= 5000);
             }
             // Returns -1 both when no process answered and when the ready poll timed out.
+            hwndvu = 0;  // so that Read and Write send nothing after a failed Connect
             return -1;
 		}
 
