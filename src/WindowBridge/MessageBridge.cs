@@ -170,7 +170,7 @@ namespace VuSb.WindowBridge
             float f;
 
             if (hwndvu == 0) return 0;
-            str = (String)item;
+            str = item;
             unsafe                                                       //unsafe code mode is required to manipulate memory adresses    
             {
                 // The item name travels as a global atom because a window message carries only two
@@ -185,7 +185,7 @@ namespace VuSb.WindowBridge
                 // The reply to message 256 is a 32-bit pattern reinterpreted as a float, not
                 // converted; e.g. bits 0x3F800000 read as 1.0.
                 f = *(float*)&a;                                          // valeur envoyée en bits non signés (trick to place value, no translation)
-                return (double)f;                                                // retourne la valeur en nombre
+                return f;                                                        // retourne la valeur en nombre
             }
         }
 
@@ -197,7 +197,7 @@ namespace VuSb.WindowBridge
             int i;
 
             if (hwndvu == 0) return 0;
-            str = (String)item;
+            str = item;
             str = str + "=";
             // The atom name has the form item=value, e.g. "fire=1", and VU answers message 512
             // with an integer that Write returns as is.
